@@ -40,9 +40,9 @@ namespace SQLite
 
         public SQLite(string connectionString)
         {
-            // This checks mFileName, not the file named in connectionString. If mFileName is
-            // missing, mConnection stays null and every later call throws.
-            if (File.Exists(mFileName))
+            // This checks the file named in connectionString. If that file is missing,
+            // mConnection stays null and every later call throws.
+            if (File.Exists(new SQLiteConnectionStringBuilder(connectionString).DataSource))
             {
                 mConnection = new SQLiteConnection(connectionString);
                 mConnection.Open();
