@@ -61,7 +61,7 @@ namespace SQLite
             string query = string.Format("INSERT INTO {0} ", tableName);
             string columns = "(";
             string values = "(";
-            var insertCommand = new SQLiteCommand(mConnection);
+            using var insertCommand = new SQLiteCommand(mConnection);
             // Keys and Values are enumerated in the same order, so index i pairs each column with
             // its own value.
             for (int i = 0; i < insertDictionary.Count; i++)
@@ -78,9 +78,9 @@ namespace SQLite
                     columns += insertDictionary.Keys.ElementAt(i).ToString() + ",";
                     values += parameterName + ",";
                 }
-                // Values are bound as their ToString() text, so every column receives a string. A
-                // null value throws here.
-                insertCommand.Parameters.AddWithValue(parameterName, insertDictionary.Values.ElementAt(i).ToString());
+                // Values are bound as they are, so bytes, dates and numbers keep their type. A null
+                // value stores NULL.
+                insertCommand.Parameters.AddWithValue(parameterName, insertDictionary.Values.ElementAt(i));
             }
             
             string cmdQuery = query + columns + " VALUES " + values;
@@ -91,10 +91,10 @@ namespace SQLite
 
         public DataTable SQLiteSelect(string selectQuery)
         {
-            var selectCommand = new SQLiteCommand(selectQuery, mConnection);
+            using var selectCommand = new SQLiteCommand(selectQuery, mConnection);
 
             DataTable dt = new DataTable();
-            SQLiteDataReader result = selectCommand.ExecuteReader();
+            using SQLiteDataReader result = selectCommand.ExecuteReader();
             // Load reads the whole result set into memory before returning.
             dt.Load(result);
 
@@ -103,13 +103,13 @@ namespace SQLite
 
         public void SQLiteCreateTable(string createQuery)
         {
-            var createCommand = new SQLiteCommand(createQuery, mConnection);
+            using var createCommand = new SQLiteCommand(createQuery, mConnection);
             createCommand.ExecuteNonQuery();
         }
 
         public void ExecuteCommand(string query)
         {
-            var executeCommand = new SQLiteCommand(query, mConnection);
+            using var executeCommand = new SQLiteCommand(query, mConnection);
             executeCommand.ExecuteNonQuery();
         }
 
@@ -117,8 +117,8 @@ namespace SQLite
         {
             string query = string.Format("UPDATE {0} ", tableName);
             string setValues = "SET ";
-            string whereConditions = "WHERE ";
-            SQLiteCommand updateCommand = new SQLiteCommand(mConnection);
+            string whereConditions = termsDictionary.Count != 0 ? "WHERE " : "";
+            using SQLiteCommand updateCommand = new SQLiteCommand(mConnection);
             // Example: set {a:1}, terms {id:"5"} gives "UPDATE t SET a=@s0 WHERE id=@w0".
             for (int i = 0; i < updateDictionary.Count; i++)
             {
@@ -131,7 +131,7 @@ namespace SQLite
                 {
                     setValues += updateDictionary.Keys.ElementAt(i).ToString() + "=" + parameterName + ",";
                 }
-                updateCommand.Parameters.AddWithValue(parameterName, updateDictionary.Values.ElementAt(i).ToString());
+                updateCommand.Parameters.AddWithValue(parameterName, updateDictionary.Values.ElementAt(i));
             }
             for (int i = 0; i < termsDictionary.Count; i++)
             {
@@ -161,7 +161,7 @@ namespace SQLite
             {
                 query += "WHERE ";
             }
-            SQLiteCommand deleteCommand = new SQLiteCommand(mConnection);
+            using SQLiteCommand deleteCommand = new SQLiteCommand(mConnection);
             for (int i = 0; i < termsDictionary.Count; i++)
             {
                 string parameterName = "@w" + i;

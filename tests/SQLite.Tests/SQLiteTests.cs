@@ -66,6 +66,10 @@ namespace SQLite.Tests
         {
             Insert("pen", "red", 1);
             Assert.Equal("pen red 1", Rows());
+
+            mDb.SQLiteCreateTable("CREATE TABLE file (data BLOB)");
+            mDb.SQLiteInsert(new Dictionary<string, object> { { "data", new byte[] { 1, 2 } } }, "file");
+            Assert.Equal(new byte[] { 1, 2 }, mDb.SQLiteSelect("SELECT data FROM file").Rows[0]["data"]);
         }
 
         [Fact]
@@ -87,6 +91,11 @@ namespace SQLite.Tests
             mDb.SQLiteUpdate(new Dictionary<string, object> { { "colour", "green" }, { "qty", 9 } },
                 new Dictionary<string, string> { { "name", "pen" }, { "colour", "red" } }, "item");
             Assert.Equal("cup red 3;pen blue 2;pen green 9", Rows());
+
+            mDb.SQLiteCreateTable("CREATE TABLE file (name TEXT, data BLOB)");
+            mDb.ExecuteCommand("INSERT INTO file (name) VALUES ('a')");
+            mDb.SQLiteUpdate(new Dictionary<string, object> { { "data", new byte[] { 1, 2 } } }, new Dictionary<string, string> { { "name", "a" } }, "file");
+            Assert.Equal(new byte[] { 1, 2 }, mDb.SQLiteSelect("SELECT data FROM file").Rows[0]["data"]);
         }
 
         [Fact]
